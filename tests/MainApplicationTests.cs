@@ -115,9 +115,10 @@ namespace Dorletia.GTS.App.Droid.Tests
         [Fact]
         public void RejectEndsCallSoNextPushRingsAgain()
         {
+            OpenApp();
             Push(Call);
             Tap("Reject");
-            Assert.Empty(Application.Screens);
+            Assert.Single(Application.Screens);
 
             Push(Call);
             Assert.NotNull(Ringing);
