@@ -86,8 +86,8 @@ namespace Dorletia.GTS.App.Droid
                           {
                               if (item.Key == "id")
                               {
-                                  // A non-numeric id throws here, and the outer catch then drops
-                                  // the whole push with nothing shown; with no "id" key the value
+                                  // A non-numeric id throws here, and the outer catch then logs
+                                  // it and drops the whole push; with no "id" key the value
                                   // stays 0.
                                   notificationId = Convert.ToInt32(item.Value);
                                   break;
@@ -152,14 +152,13 @@ namespace Dorletia.GTS.App.Droid
 
                                       try
                                       {
-                                          // In this branch the flag alone decides hasOngoingCall,
-                                          // so whatever the foreground check above set is replaced
-                                          // here.
+                                          // In this branch the flag or the foreground check above
+                                          // decides hasOngoingCall, in place of the preference.
                                           if (MainActivity.HasCallInKilledState)
                                           {
                                               hasOngoingCall = true;
                                           }
-                                          else
+                                          else if (!isInForeground)
                                           {
                                               hasOngoingCall = false;
                                           }
@@ -180,6 +179,10 @@ namespace Dorletia.GTS.App.Droid
                                        .SetAutoCancel(true);
 
                                       builder.SetCategory("call");
+                                      if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+                                      {
+                                          builder.SetChannelId(FirebasePushNotificationManager.DefaultNotificationChannelId);
+                                      }
 
                                       var notification = builder.Build();
                                       notification.Defaults |= NotificationDefaults.Sound;
@@ -220,7 +223,7 @@ namespace Dorletia.GTS.App.Droid
                       } // close if p.Data count
                   }
                   catch (Exception ex)
-                  { }
+                  { Console.WriteLine(ex); }
 
               };
         }

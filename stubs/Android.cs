@@ -90,13 +90,12 @@ namespace Android.Content
         public Type Component { get; }
         public string Action { get; }
         public Net.Uri Data { get; }
-        public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
+        public Dictionary<string, object> Extras { get; } = new();
 
         public Intent AddFlags(ActivityFlags flags) => this;
         public Intent PutExtra(string name, int value) => Keep(Extras[name] = value);
         public Intent PutExtra(string name, string value) => Keep(Extras[name] = value);
         public string GetStringExtra(string name) => Extras.GetValueOrDefault(name) as string;
-        public int GetIntExtra(string name, int defaultValue) => Extras.GetValueOrDefault(name) is int value ? value : defaultValue;
 
         Intent Keep(object value) => this;
     }
@@ -152,11 +151,11 @@ namespace Android.App
         public Application(IntPtr handle, Runtime.JniHandleOwnership transfer)
         {
             Context = this;
-            Screens = new List<Activity>();
-            Opened = new List<Intent>();
-            Callbacks = new List<IActivityLifecycleCallbacks>();
-            Notifications = new NotificationManager();
-            Preferences = new SharedPreferences();
+            Screens = new();
+            Opened = new();
+            Callbacks = new();
+            Notifications = new();
+            Preferences = new();
         }
 
         public virtual void OnCreate()
@@ -176,7 +175,6 @@ namespace Android.App
             void OnActivityDestroyed(Activity activity);
             void OnActivityPaused(Activity activity);
             void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
             void OnActivityStarted(Activity activity);
             void OnActivityStopped(Activity activity);
         }
@@ -231,7 +229,7 @@ namespace Android.App
 
     public class ActivityManager
     {
-        // The app is in the foreground while one of its screens is started and not finished.
+        // In the foreground while one of the app's screens is open.
         public static void GetMyMemoryState(RunningAppProcessInfo outState) =>
             outState.Importance = Application.Screens.Count > 0 ? Importance.Foreground : Importance.Background;
 
@@ -249,11 +247,11 @@ namespace Android.App
     public class Notification
     {
         public NotificationDefaults Defaults;
-        public string Title, Text;
+        public string Title, Text, ChannelId;
 
         public class Builder
         {
-            readonly Notification notification = new Notification();
+            readonly Notification notification = new();
 
             public Builder(Context context)
             {
@@ -264,6 +262,7 @@ namespace Android.App
             public Builder SetSmallIcon(int icon) => this;
             public Builder SetAutoCancel(bool autoCancel) => this;
             public Builder SetCategory(string category) => this;
+            public Builder SetChannelId(string channelId) => Keep(notification.ChannelId = channelId);
             public Notification Build() => notification;
 
             Builder Keep(object value) => this;
@@ -272,10 +271,17 @@ namespace Android.App
 
     public class NotificationManager
     {
-        // Each notification posted, by its id: a later one with the same id replaces it.
-        public Dictionary<int, Notification> Posted { get; } = new Dictionary<int, Notification>();
+        // Each notification posted, by its id, a later one replacing it; Android 8.0 and later drop one
+        // that names no channel.
+        public Dictionary<int, Notification> Posted { get; } = new();
 
-        public void Notify(int id, Notification notification) => Posted[id] = notification;
+        public void Notify(int id, Notification notification)
+        {
+            if (notification.ChannelId != null)
+            {
+                Posted[id] = notification;
+            }
+        }
     }
 }
 
@@ -283,9 +289,6 @@ namespace Android.Views
 {
     public class View
     {
-        public View(Context context)
-        {
-        }
     }
 }
 
@@ -298,7 +301,7 @@ namespace Android.Widget
 
     public class TextView : View
     {
-        public TextView(Context context) : base(context)
+        public TextView(Context context)
         {
         }
 
@@ -318,12 +321,12 @@ namespace Android.Widget
 
     public class LinearLayout : View
     {
-        public LinearLayout(Context context) : base(context)
+        public LinearLayout(Context context)
         {
         }
 
         public Orientation Orientation { get; set; }
-        public List<View> Children { get; } = new List<View>();
+        public List<View> Children { get; } = new();
 
         public void AddView(View child) => Children.Add(child);
     }

@@ -6,7 +6,7 @@ namespace Plugin.CurrentActivity
 {
     public static class CrossCurrentActivity
     {
-        public static CurrentActivityHolder Current { get; } = new CurrentActivityHolder();
+        public static CurrentActivityHolder Current { get; } = new();
     }
 
     public class CurrentActivityHolder

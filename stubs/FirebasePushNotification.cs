@@ -18,13 +18,13 @@ namespace Plugin.FirebasePushNotification
         public static void Initialize(Context context, NotificationUserCategory[] notificationCategories, bool resetToken, bool createDefaultNotificationChannel, bool autoRegistration)
         {
             Categories = notificationCategories;
-            CrossFirebasePushNotification.Current = new PushNotification();
+            CrossFirebasePushNotification.Current = new();
         }
     }
 
     public static class CrossFirebasePushNotification
     {
-        public static PushNotification Current { get; internal set; } = new PushNotification();
+        public static PushNotification Current { get; internal set; } = new();
     }
 
     public class PushNotification

@@ -65,7 +65,7 @@ namespace Dorletia.GTS.App.Droid.Tests
             Push(Call);
 
             var intent = Ringing.Intent;
-            Assert.Equal(7, intent.GetIntExtra("NotificationId", 0));
+            Assert.Equal(7, intent.Extras["NotificationId"]);
             Assert.Equal(new[] { "Ana", "Nurse", "https://rooms.example/7" }, new[] { "CallerName", "Role", "RoomUrl" }.Select(intent.GetStringExtra));
             Assert.Equal("Ana (Nurse)", Views(Ringing)[0].Text);
             Assert.True(Preferences.GetBoolean("HasOngoingVideoCall", false) && MainActivity.HasCallInKilledState);
