@@ -18,7 +18,7 @@ namespace Dorletia.GTS.App.Droid
         ISharedPreferences SharedPrefs;
         ISharedPreferencesEditor PrefsEditor;
 
-        public MainApplication(IntPtr handle, Android.Runtime.JniHandleOwnership transer) : base(handle, transer)
+        public MainApplication(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
         {
             SharedPrefs = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
             PrefsEditor = SharedPrefs.Edit();
