@@ -130,12 +130,11 @@ namespace Dorletia.GTS.App.Droid
                                   bool throwed = false;
                                   try
                                   {
-                                      // The result is never used; only whether this call throws
-                                      // matters, and a throw is what sends the code into the
-                                      // killed-state branch below.
-                                      bool inBackground = MainActivity.bringApp.IsApplicationInTheBackground();
+                                      // Only whether this call throws matters, and a throw is
+                                      // what sends the code into the killed-state branch below.
+                                      MainActivity.bringApp.IsApplicationInTheBackground();
                                   }
-                                  catch (Exception ex)
+                                  catch (Exception)
                                   {
                                       throwed = true;
                                   }
@@ -163,7 +162,7 @@ namespace Dorletia.GTS.App.Droid
                                               hasOngoingCall = false;
                                           }
                                       }
-                                      catch (Exception ex)
+                                      catch (Exception)
                                       { }
                                   }
 
